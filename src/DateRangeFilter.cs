@@ -1,0 +1,4 @@
+/// <summary>
+/// Null EffectiveDate or MaxCount means that limit is not set.
+/// </summary>
+internal record DateRangeFilter(bool IsActive, DateOnly? EffectiveDate, int? MaxCount, string Title);

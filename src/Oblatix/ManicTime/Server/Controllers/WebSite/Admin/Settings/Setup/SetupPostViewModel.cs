@@ -1,0 +1,20 @@
+namespace Oblatix.ManicTime.Server.Controllers.WebSite.Admin.Settings.Setup;
+
+/// <summary>
+/// Form values for the setup page; the MtAuth-suffixed fields are alternates used with built-in
+/// ManicTime authentication.
+/// </summary>
+public class SetupPostViewModel
+{
+    public string ServerUrl { get; set; }
+    public string DataFolderOption { get; set; }
+    public string DataFolder { get; set; }
+    public string LogOnAs { get; set; }
+    public string ClientUsername { get; set; }
+    public string ClientPassword { get; set; }
+    public bool UpdateClientPassword { get; set; }
+    public bool UpdatePassword { get; set; }
+    public bool LogOnAsFollowingMtAuth { get; set; }
+    public string ClientUsernameMtAuth { get; set; }
+    public bool SendAsFollowingUser { get; set; }
+}

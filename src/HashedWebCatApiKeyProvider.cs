@@ -16,11 +16,11 @@ class HashedWebCatApiKeyProvider(IServiceProvider serviceProvider) : IWebCatApiK
 		var licenseRecord = _licenseReader.ReadLicense();
 
 		// With no licence or an invalid one, no key is returned.
-		if (licenseRecord == null || licenseRecord.Status.IsInvalid)
+		if (licenseRecord == null || licenseRecord.TrialLicenseData.IsActive)
 		{
 			return null;
 		}
-		else if (licenseRecord.License.Kind == default)
+		else if (licenseRecord.LicenseType.Scope == default)
 		{
 			return await _documentVersionStamp.ComputeStampAsync();
 		}
@@ -28,7 +28,7 @@ class HashedWebCatApiKeyProvider(IServiceProvider serviceProvider) : IWebCatApiK
 		{
 			// An MD5 hash of the UTF-8 licence key, encoded as Base64, so the same licence always
 			// gives the same key.
-			return Convert.ToBase64String(_hashAlgorithm.ComputeHash(System.Text.Encoding.UTF8.GetBytes(licenseRecord.License.LicenseKey)));
+			return Convert.ToBase64String(_hashAlgorithm.ComputeHash(System.Text.Encoding.UTF8.GetBytes(licenseRecord.LicenseType.Second)));
 		}
 	}
 }

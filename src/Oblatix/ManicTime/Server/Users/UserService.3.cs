@@ -5,16 +5,12 @@ using System.Threading.Tasks;
 using Autofac.Features.OwnedInstances;
 using Oblatix.ManicTime.Server.AppSettings;
 using Oblatix.ManicTime.Server.LeaveOfAbsence.AllowedLeaves;
-using Oblatix.ManicTime.Server.Logging;
 using Oblatix.ManicTime.Server.Screenshots;
 using Oblatix.ManicTime.Server.Security;
 using Oblatix.ManicTime.Server.Settings;
 using Oblatix.ManicTime.Shared.AppSettings;
-using Oblatix.ManicTime.Shared.Exceptions;
-using Oblatix.ManicTime.Shared.ProductivityAndCategories.Settings;
 using Oblatix.ManicTime.Shared.Profiling;
 using Oblatix.ManicTime.Shared.Teams;
-using Oblatix.ManicTime.Shared.Timer;
 using Oblatix.ManicTime.Shared.Users;
 using Microsoft.Extensions.Logging;
 
@@ -76,7 +72,7 @@ namespace Oblatix.ManicTime.Server.Users
             }
 
             // Delete custom user work time settings.
-            await DeleteCustomWorkTimeSettingsAsync(user.UserId, cancellationToken).ConfigureAwait(false);
+            await PropagateIdentityProviderChanges(user.UserId, cancellationToken).ConfigureAwait(false);
 
             // Delete screenshots.
             await _screenshotsDiagnosticsService.DeleteScreenshotsForUserAsync(user.UserId.ToString(), cancellationToken).ConfigureAwait(false);

@@ -101,7 +101,7 @@ public partial class UserService : IUserService
     {
         using var p = Profiler.Task($"{nameof(UserService)}.{nameof(RenameDuplicateUsernames)}");
 
-        var allUsers = await _userDatabase.GetAllUsersAsync(cancellationToken).ConfigureAwait(false);
+        var allUsers = await _userDatabase.GetAsync(UserDatabaseQuery.All, cancellationToken).ConfigureAwait(false);
 
         // Names that differ only in case count as duplicates. Blank names are skipped, and groups
         // of one are dropped.

@@ -1,19 +1,11 @@
 using Oblatix.ManicTime.Server.LeaveOfAbsence.AllowedLeaves;
-using Oblatix.ManicTime.Server.Localization;
-using Oblatix.ManicTime.Server.Overtimes;
 using Oblatix.ManicTime.Server.Settings;
-using Oblatix.ManicTime.Server.WorkWeeks;
 using Oblatix.ManicTime.Shared.AppSettings;
 using Oblatix.ManicTime.Shared.Authentication;
-using Oblatix.ManicTime.Shared.Productivities.Daily;
-using Oblatix.ManicTime.Shared.Productivities.Monthly;
-using Oblatix.ManicTime.Shared.Productivities.Weekly;
 using Oblatix.ManicTime.Shared.ProductivityAndCategories;
 using Oblatix.ManicTime.Shared.Profiling;
-using Oblatix.ManicTime.Shared.Projects;
 using Oblatix.ManicTime.Shared.Teams;
 using Oblatix.ManicTime.Shared.Timelines;
-using Oblatix.ManicTime.Shared.Timelines.Items.Productivity;
 using Oblatix.ManicTime.Shared.Users;
 using Microsoft.Win32;
 
@@ -40,7 +32,7 @@ namespace Oblatix.ManicTime.Server.Users
                 case "ManicTime":
                     // Update returns a new instance, so the result must be reassigned. For
                     // ManicTime users the e-mail also becomes the username.
-                    user = user.Update(email, user.Name, email);
+                    user = user.Update(email, user.DisplayName, email);
                     break;
                 case "Windows":
                     user = user.Update(user.Username, user.DisplayName, user.UserKey, email);
@@ -107,8 +99,8 @@ namespace Oblatix.ManicTime.Server.Users
                 return null;
             }
 
-            // A match by type and key is saved deactivated; no match returns null without saving.
-            var archivedUser = user.Deactivate();
+            // A match by type and key is saved archived; no match returns null without saving.
+            var archivedUser = user.Archive();
 
             return await _userDatabase.SaveAsync(archivedUser, cancellationToken).ConfigureAwait(false);
         }

@@ -25,7 +25,7 @@ namespace Oblatix.ManicTime.Server.Users
 
             // Runs even when the user was not found or was already deleted, so user may be null
             // here.
-            await RemoveAllUserReferencesAsync(user, cancellationToken).ConfigureAwait(false);
+            await RemoveAllUserReferences(user, cancellationToken).ConfigureAwait(false);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Oblatix.ManicTime.Shared.Profiling;
-using Oblatix.ManicTime.Shared.SystemInformation;
 using Oblatix.ManicTime.Shared.Users;
 using JetBrains.Annotations;
 
@@ -41,9 +40,9 @@ namespace Oblatix.ManicTime.Server.Users
                 return null;
             }
 
-            // Only a hash of the reset secret is passed on, never the raw value.
+            // The reset secret is stored protected, never raw; ResetPasswordAsync unprotects it.
             user = user.ForgetPassword(
-                manicTimeUser.PasswordResetSecret.ToHash(),
+                SecretHelpers.Protect(manicTimeUser.PasswordResetSecret),
                 manicTimeUser.PasswordResetDate.Value);
 
             user = await _userDatabase.SaveAsync(user, cancellationToken).ConfigureAwait(false);

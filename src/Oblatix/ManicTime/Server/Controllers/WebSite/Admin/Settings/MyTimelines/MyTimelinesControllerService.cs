@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Oblatix.ManicTime.Server.Security;
 using Oblatix.ManicTime.Server.ServerTagging;
 using Oblatix.ManicTime.Shared;
-using Oblatix.ManicTime.Shared.SystemInformation;
 using Oblatix.ManicTime.Shared.Tagging;
 using Oblatix.ManicTime.Shared.Timelines;
 using Oblatix.ManicTime.Shared.Timelines.Locking;

@@ -1,0 +1,3 @@
+namespace Oblatix.ManicTime.Server.Notifications;
+
+public record Notification(string Id, int UserId);

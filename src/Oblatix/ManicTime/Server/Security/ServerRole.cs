@@ -1,0 +1,3 @@
+namespace Oblatix.ManicTime.Server.Security;
+
+public record ServerRole(string RoleId, string Name, int[] Users, Operation[] Operations);

@@ -1,0 +1,9 @@
+namespace Oblatix.ManicTime.Server.Users;
+
+public enum ServerUserOperation
+{
+    Delete,
+    Archive,
+    Activate,
+    ResetPassword,
+}

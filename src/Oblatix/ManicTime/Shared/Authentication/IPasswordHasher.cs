@@ -1,0 +1,6 @@
+namespace Oblatix.ManicTime.Shared.Authentication;
+
+public interface IPasswordHasher
+{
+    string HashPassword(string password);
+}

@@ -1,0 +1,6 @@
+namespace Oblatix.ManicTime.Shared.Authentication;
+
+public interface ITokenGenerator
+{
+    string? Generate();
+}

@@ -1,0 +1,3 @@
+namespace Oblatix.ManicTime.Shared.ProductivityAndCategories;
+
+public record CategoryAssignment(string Id, int UserId);

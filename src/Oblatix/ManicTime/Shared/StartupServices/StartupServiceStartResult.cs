@@ -1,0 +1,6 @@
+namespace Oblatix.ManicTime.Shared.StartupServices;
+
+public enum StartupServiceStartResult
+{
+    Succeeded,
+}

@@ -1,0 +1,6 @@
+namespace Oblatix.ManicTime.Shared.TimeProviders;
+
+public interface ITimeProvider
+{
+    DateTime DateTimeNow();
+}

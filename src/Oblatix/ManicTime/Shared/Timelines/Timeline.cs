@@ -1,0 +1,3 @@
+namespace Oblatix.ManicTime.Shared.Timelines;
+
+public record Timeline(string TimelineKey, int OwnerId, TimelineType Type, string[] Tags);

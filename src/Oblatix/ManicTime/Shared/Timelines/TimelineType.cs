@@ -1,0 +1,8 @@
+namespace Oblatix.ManicTime.Shared.Timelines;
+
+public enum TimelineType
+{
+    Tags,
+    ServerTags,
+    OvertimeViolationTimeline,
+}

@@ -42,7 +42,10 @@ public class DocumentDatabase(string folder)
     {
         var file = GetPath(collection, key);
         Directory.CreateDirectory(Path.GetDirectoryName(file)!);
-        File.WriteAllText(file, JsonConvert.SerializeObject(document, SerializerSettings));
+        // Written beside the file, then moved over it, so that a reader never sees half a document.
+        var temporaryFile = file + "." + Guid.NewGuid().ToString("N") + ".tmp";
+        File.WriteAllText(temporaryFile, JsonConvert.SerializeObject(document, SerializerSettings));
+        File.Move(temporaryFile, file, true);
         return Task.CompletedTask;
     }
 

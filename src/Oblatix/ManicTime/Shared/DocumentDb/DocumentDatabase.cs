@@ -23,7 +23,7 @@ public class DocumentDatabase(string folder)
         foreach (var file in GetFiles(collection))
         {
             cancellationToken.ThrowIfCancellationRequested();
-            yield return new DocumentMetadata(Uri.UnescapeDataString(Path.GetFileNameWithoutExtension(file)), File.GetLastWriteTimeUtc(file));
+            yield return new DocumentMetadata(File.GetLastWriteTimeUtc(file));
         }
 
         await Task.CompletedTask;

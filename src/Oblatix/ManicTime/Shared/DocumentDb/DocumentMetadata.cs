@@ -1,3 +1,6 @@
 namespace Oblatix.ManicTime.Shared.DocumentDb;
 
-public record DocumentMetadata(string Key, DateTime UpdatedUtcTime);
+/// <summary>
+/// UpdatedUtcTime is the document file's last write time.
+/// </summary>
+public record DocumentMetadata(DateTime UpdatedUtcTime);

@@ -5,7 +5,7 @@ using Oblatix.ManicTime.Shared.DocumentDb;
 namespace Oblatix.ManicTime.Shared.AppSettings;
 
 /// <summary>
-/// The settings of one scope as they were read; it is never changed after it is made.
+/// The settings of one scope as they were read. A snapshot never changes; an updater changes its own copy.
 /// </summary>
 public class GlobalAppSettingsSnapshot(JObject root) : IGlobalAppSettingsSnapshot
 {

@@ -86,13 +86,14 @@ public class UserServiceTests
     }
 
     [Fact]
-    public async Task UpdateUser_ArchivesTheUserOfTheSameTypeAndKey()
+    public async Task UpdateUser_SavesTheChangesOnTheUserOfTheSameTypeAndKey()
     {
         using var factory = new ServerFactory();
         var service = factory.Get<IUserService>();
         var bob = await UserAsync(factory, 2);
-        Assert.True((await service.UpdateUserAsync(bob, None))!.Archived);
-        Assert.True((await UserAsync(factory, 2)).Archived);
+        await service.UpdateUserAsync(bob with { DisplayName = "Robert", Email = "bob@example.com" }, None);
+        var saved = await UserAsync(factory, 2);
+        Assert.Equal(("Robert", "bob@example.com", false), (saved.DisplayName, saved.Email, saved.Archived));
         Assert.Null(await service.UpdateUserAsync(bob with { UserKey = "nobody" }, None));
     }
 
@@ -142,11 +143,13 @@ public class UserServiceTests
     public async Task RenameDuplicateUsernames_AddsOldAndANumberToAllButTheFirst()
     {
         using var factory = new ServerFactory();
-        factory.WriteUser(3, "sam1", new { displayName = "Sam" });
-        factory.WriteUser(4, "sam2", new { displayName = "SAM" });
-        factory.WriteUser(5, "sam3", new { displayName = "sam" });
+        factory.WriteUser(3, "sam", new { displayName = "Sam 1" });
+        factory.WriteUser(4, "SAM", new { displayName = "Sam 2" });
+        factory.WriteUser(5, "sam", new { displayName = "Sam 3" });
+        factory.WriteUser(6, "ann", new { displayName = "Ann" });
+        factory.WriteUser(7, "ann2", new { displayName = "Ann" });
         await factory.Get<IUserService>().RenameDuplicateUsernames(None);
-        Assert.Equal(["sam1", "sam2_old", "sam3_old1"], await Task.WhenAll(new[] { 3, 4, 5 }.Select(async id => (await UserAsync(factory, id)).Username)));
+        Assert.Equal(["sam", "SAM_old", "sam_old1", "ann", "ann2"], await Task.WhenAll(new[] { 3, 4, 5, 6, 7 }.Select(async id => (await UserAsync(factory, id)).Username)));
         Assert.Equal(ServerFactory.Bob, (await UserAsync(factory, 2)).Username);
     }
 
@@ -158,6 +161,7 @@ public class UserServiceTests
         factory.Write("teams", "1", new Team(1, "Team", [new TeamMember(1, null), new TeamMember(2, null)]));
         factory.Write("timelines", "own", new { timelineKey = "own", ownerId = 2, type = "Tags", tags = new[] { "a" } });
         factory.Write("timelines", "1\t2\t", new { timelineKey = "1\t2\t", ownerId = 1, type = "OvertimeViolationTimeline", tags = new string[0] });
+        factory.Write("timelines", "12\t", new { timelineKey = "12\t", ownerId = 1, type = "OvertimeViolationTimeline", tags = new string[0] });
         factory.Write("timelines", "other", new { timelineKey = "other", ownerId = 1, type = "Tags", tags = new string[0] });
         factory.Write("leaves", "l", new { id = "l", userId = 2 });
         factory.Write("notifications", "n", new { id = "n", userId = 2 });
@@ -173,7 +177,7 @@ public class UserServiceTests
         Assert.Null(factory.Read<ServerUser>("users", "2"));
         Assert.Equal([1], factory.Read<ServerRole>("serverRoles", "admins")!.Users);
         Assert.Equal([1], factory.Read<Team>("teams", "1")!.Members.Select(m => m.UserId));
-        Assert.Equal(["other.json"], Directory.GetFiles(Path.Combine(factory.DataFolder, "timelines")).Select(Path.GetFileName));
+        Assert.Equal(["12%09.json", "other.json"], Directory.GetFiles(Path.Combine(factory.DataFolder, "timelines")).Select(Path.GetFileName).Order());
         Assert.Equal(["b.json"], Directory.GetFiles(Path.Combine(factory.DataFolder, "categoryAssignments")).Select(Path.GetFileName));
         foreach (var collection in new[] { "leaves", "notifications", "annualLeaves" })
             Assert.Empty(Directory.GetFiles(Path.Combine(factory.DataFolder, collection)));

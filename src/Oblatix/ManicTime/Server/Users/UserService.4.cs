@@ -105,8 +105,8 @@ public partial class UserService : IUserService
 
         // Names that differ only in case count as duplicates. Blank names are skipped, and groups
         // of one are dropped.
-        var j = allUsers.Where(u => !string.IsNullOrWhiteSpace(u.DisplayName))
-            .GroupBy(u => u.DisplayName, StringComparer.OrdinalIgnoreCase)
+        var j = allUsers.Where(u => !string.IsNullOrWhiteSpace(u.Username))
+            .GroupBy(u => u.Username, StringComparer.OrdinalIgnoreCase)
             .ToDictionary(g => g.Key, g => g.ToArray())
             .Where(kvp => kvp.Value.Length > 1);
 
@@ -120,8 +120,7 @@ public partial class UserService : IUserService
             int count = 0;
             foreach (var user in list.Where(a => a != activeUser))
             {
-                // The first renamed user gets "_old", later ones "_old1", "_old2" and so on. The
-                // suffix goes on Username, though grouping is by DisplayName.
+                // The first renamed user gets "_old", later ones "_old1", "_old2" and so on.
                 var newUsername = user.Username + "_old" + (count != 0 ? count.ToString() : "");
                 // Each rename is saved on its own, so a failure partway keeps the renames already
                 // saved.

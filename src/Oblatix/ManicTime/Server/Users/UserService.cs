@@ -99,10 +99,11 @@ namespace Oblatix.ManicTime.Server.Users
                 return null;
             }
 
-            // A match by type and key is saved archived; no match returns null without saving.
-            var archivedUser = user.Archive();
+            // A match by type and key is saved with the supplied names and e-mail; no match returns
+            // null without saving.
+            var updatedUser = user.Update(serverUser.Username, serverUser.DisplayName, serverUser.UserKey, serverUser.Email);
 
-            return await _userDatabase.SaveAsync(archivedUser, cancellationToken).ConfigureAwait(false);
+            return await _userDatabase.SaveAsync(updatedUser, cancellationToken).ConfigureAwait(false);
         }
     }
 }

@@ -42,7 +42,7 @@ public class CloudWebCatApiKeyProvider : IWebCatApiKeyProvider, IDisposable
 				// stay quiet.
 				if (_apiKey != previousApiKey)
 				{
-					_logger.LogInformation(_apiKey == "" ? "WebCat API key is not set" : "WebCat API key has been set");
+					_logger.LogInformation(string.IsNullOrEmpty(_apiKey) ? "WebCat API key is not set" : "WebCat API key has been set");
 				}
 
 				_refreshApiKey = false;
